@@ -198,12 +198,14 @@ public class Game2_Player : MonoBehaviour
 		for (int i = 0; i < mapSize; i++)
 		{
 			tmp = 0;
-			for (int j = 0; j < mapSize; j++)
+			for (int j = 0; j <= mapSize; j++)
 			{
+				// j == mapSize reads no cell: it ends the row, closing a run that reaches its end.
+				int cell = j < mapSize ? gameData[j + i * mapSize] : -1;
 				
 				// Row runs are tracked with flat indices, so pos..lastChackPos spans one
 				// contiguous run within the row.
-				if (gameData[j + i * mapSize] == tmp)
+				if (cell == tmp)
 				{
 					lastChackPos = j + i * mapSize;
 				}
@@ -220,7 +222,7 @@ public class Game2_Player : MonoBehaviour
 					}
 					pos = j + i * mapSize;
 				
-					tmp = gameData[j + i * mapSize];
+					tmp = cell;
 				}
 			}
 		}
@@ -234,10 +236,12 @@ public class Game2_Player : MonoBehaviour
 		for (int i = 0; i < mapSize; i++)
 		{
 			tmp = 0;
-			for (int j = 0; j < mapSize; j++)
+			for (int j = 0; j <= mapSize; j++)
 			{
+				// j == mapSize ends the column, as in the row pass.
+				int cell = j < mapSize ? gameData[i + j * mapSize] : -1;
 				
-				if (gameData[i + j * mapSize] == tmp)
+				if (cell == tmp)
 				{
 					verticalCount++;
 					lastChackPos = i + j * mapSize;
@@ -258,7 +262,7 @@ public class Game2_Player : MonoBehaviour
 					
 					pos = i + j * mapSize;
 				
-					tmp = gameData[i + j * mapSize];
+					tmp = cell;
 					verticalCount = 0;
 				}
 			}

@@ -158,6 +158,17 @@ public class Game2Tests
 	}
 
 	[Fact]
+	public void SwapMakingARunThatEndsAtTheBottomRightCornerScores()
+	{
+		(int a, int b, _) = StartWithSwap(runs => runs.Count == 3 && runs.Contains(99));
+		Tap(a);
+		Tap(b);
+		Scenes.Run(0.6f);
+		Assert.Contains("Score: 300", Drawing.Texts());
+		Assert.Equal(new[] { "gem" }, Drawing.Sounds("Board"));
+	}
+
+	[Fact]
 	public void AfterAMinuteShowsTheScoreWithNewGameAndMenu()
 	{
 		Scenes.Start("Game2");
