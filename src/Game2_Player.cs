@@ -34,7 +34,8 @@ public class Game2_Player : MonoBehaviour
 	private Vector2[] buttonPos;
 	
 	/// <summary>
-	/// Per-cell size delta; a negative value marks a gem being shrunk away after a match.
+	/// Per-cell size delta; a negative value marks a gem being shrunk away after a match, and
+	/// input stays locked meanwhile.
 	/// </summary>
 	private float[] buttonSize;
 	
@@ -108,7 +109,7 @@ public class Game2_Player : MonoBehaviour
 		bool canUse = true;
 		for (int i = 0; i < mapSize * mapSize; i++)
 		{
-			if (buttonPos[i].y != 0.0f || swapButtons)
+			if (buttonPos[i].y != 0.0f || buttonSize[i] != 0.0f || swapButtons)
 			{
 				canUse = false;
 			}

@@ -144,6 +144,22 @@ public class Game2Tests
 	}
 
 	[Fact]
+	public void TapsWhileMatchedGemsShrinkAreIgnored()
+	{
+		(int a, int b, _) = StartWithSwap(runs => runs.Count == 3);
+		Tap(a);
+		Tap(b);
+		Scenes.Run(0.6f);
+		int[] swapped = Board();
+		int c = Enumerable.Range(0, 99).First(k => k % 10 < 9 && Gems()[k].rect.width == 48 && Gems()[k + 1].rect.width == 48 && swapped[k] != swapped[k + 1]);
+		Tap(c);
+		Tap(c + 1);
+		Scenes.Run(0.5f);
+		Assert.Contains("Score: 300", Drawing.Texts());
+		Assert.Equal(swapped, Board());
+	}
+
+	[Fact]
 	public void SwapMakingNoRunGoesBack()
 	{
 		(int a, int b, int[] board) = StartWithSwap(runs => runs.Count == 0);
