@@ -192,29 +192,29 @@ public class Game2_Player : MonoBehaviour
 	/// </summary>
 	void CheckGame()
 	{
-		int tmp = 0;
+		int runGem = 0;
 		int pos = 0;
-		int lastChackPos = 0;
+		int lastCheckPos = 0;
 				
 		for (int i = 0; i < mapSize; i++)
 		{
-			tmp = 0;
+			runGem = 0;
 			for (int j = 0; j <= mapSize; j++)
 			{
 				// j == mapSize reads no cell: it ends the row, closing a run that reaches its end.
 				int cell = j < mapSize ? gameData[j + i * mapSize] : -1;
 				
-				// Row runs are tracked with flat indices, so pos..lastChackPos spans one
+				// Row runs are tracked with flat indices, so pos..lastCheckPos spans one
 				// contiguous run within the row.
-				if (cell == tmp)
+				if (cell == runGem)
 				{
-					lastChackPos = j + i * mapSize;
+					lastCheckPos = j + i * mapSize;
 				}
 				else
 				{
-					if (lastChackPos + 1 - pos > 2)
+					if (lastCheckPos + 1 - pos > 2)
 					{
-						for (int k = pos; k < lastChackPos + 1; k++)
+						for (int k = pos; k < lastCheckPos + 1; k++)
 						{
 							score += 100;
 							buttonSize[k] = -0.1f;
@@ -223,29 +223,29 @@ public class Game2_Player : MonoBehaviour
 					}
 					pos = j + i * mapSize;
 				
-					tmp = cell;
+					runGem = cell;
 				}
 			}
 		}
 		
-		tmp = 0;
+		runGem = 0;
 		pos = 0;
-		lastChackPos = 0;
+		lastCheckPos = 0;
 		
 		int verticalCount = 0;
 		
 		for (int i = 0; i < mapSize; i++)
 		{
-			tmp = 0;
+			runGem = 0;
 			for (int j = 0; j <= mapSize; j++)
 			{
 				// j == mapSize ends the column, as in the row pass.
 				int cell = j < mapSize ? gameData[i + j * mapSize] : -1;
 				
-				if (cell == tmp)
+				if (cell == runGem)
 				{
 					verticalCount++;
-					lastChackPos = i + j * mapSize;
+					lastCheckPos = i + j * mapSize;
 				}
 				else
 				{
@@ -263,7 +263,7 @@ public class Game2_Player : MonoBehaviour
 					
 					pos = i + j * mapSize;
 				
-					tmp = cell;
+					runGem = cell;
 					verticalCount = 0;
 				}
 			}
