@@ -62,8 +62,7 @@ public class Game2_Player : MonoBehaviour
 		{
 			for (int j = 0; j < mapSize; j++)
 			{
-				int ran = Random.Range(1, 6);
-				gameData[j + i * mapSize] = ran;
+				gameData[j + i * mapSize] = Random.Range(1, 6);
 			}
 		}
 		
@@ -292,11 +291,10 @@ public class Game2_Player : MonoBehaviour
 				
 				// Reversing first and second makes the next swap animation move the gems back to
 				// where they were.
-				int tmp2 = fButton;
-				int tmp3 = sButton;
+				int first = fButton;
 				
-				fButton = tmp3;
-				sButton = tmp2;
+				fButton = sButton;
+				sButton = first;
 				
 				returnButton = false;
 				
@@ -463,11 +461,10 @@ public class Game2_Player : MonoBehaviour
 				buttonPos[fButton].y = 0;
 				buttonPos[sButton].y = 0;
 				
-				int tmp = gameData[fButton];
-				int tmp2 = gameData[sButton];
+				int firstGem = gameData[fButton];
 				
-				gameData[sButton] = tmp;
-				gameData[fButton] = tmp2;
+				gameData[fButton] = gameData[sButton];
+				gameData[sButton] = firstGem;
 				
 				if (!returnButton)
 				{

@@ -23,8 +23,7 @@ public class Game4_Plane : MonoBehaviour
 		transform.localScale = new Vector3(transform.localScale.x * dir, transform.localScale.y, transform.localScale.z);
 		
 		// Integer Range gives 10..59, so the first drop waits between 1.0 and 5.9 seconds.
-		float ran = Random.Range(10, 60);
-		spwanDelay = 0.1f * ran;
+		spwanDelay = 0.1f * Random.Range(10, 60);
 	}
 	
 	void Update()
