@@ -345,10 +345,10 @@ public class Game2_Player : MonoBehaviour
 		
 		float moveSpeed = 150.0f * Time.deltaTime;
 		
-		int[] normalGameData = new int[mapSize * mapSize];
+		int[] nextGameData = new int[mapSize * mapSize];
 		for (int i = 0; i < mapSize * mapSize; i ++)
 		{
-			normalGameData[i] = gameData[i];
+			nextGameData[i] = gameData[i];
 		}
 		
 		for (int i = (mapSize - 1); i > -1; i--)
@@ -363,11 +363,11 @@ public class Game2_Player : MonoBehaviour
 						int newPos = i + (j - 1) * mapSize;
 						if (newPos < 0)
 						{
-							normalGameData[i] = Random.Range(1, 6);
+							nextGameData[i] = Random.Range(1, 6);
 						}
 						else
 						{
-							normalGameData[i + j * mapSize] = gameData[newPos];
+							nextGameData[i + j * mapSize] = gameData[newPos];
 						}
 						
 						buttonPos[i + j * mapSize].y = 0;
@@ -384,7 +384,7 @@ public class Game2_Player : MonoBehaviour
 		
 		for (int i = 0; i < mapSize * mapSize; i ++)
 		{
-			gameData[i] = normalGameData[i];
+			gameData[i] = nextGameData[i];
 		}
 		
 		if (spawn)
