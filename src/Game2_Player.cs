@@ -591,32 +591,32 @@ public class Game2_Player : MonoBehaviour
 	void CheckGameAndReplace()
 	{
 		bool check = false;
-		int xComponent = 0;
-		int lastComponent = 0;
+		int leftGem = 0;
+		int twoLeftGem = 0;
 		for (int i = 0; i < mapSize; i++)
 		{
-			xComponent = 0;
-			lastComponent = 0;
+			leftGem = 0;
+			twoLeftGem = 0;
 			for (int j = 0; j < mapSize; j++)
 			{
 				// On the first two rows these indices are negative and the vertical check is
 				// skipped.
-				int topButton = j + (i - 1) * mapSize;
-				int botButton = j + (i - 2) * mapSize;
-				int component = gameData[j + i * mapSize];
+				int aboveButton = j + (i - 1) * mapSize;
+				int twoAboveButton = j + (i - 2) * mapSize;
+				int gem = gameData[j + i * mapSize];
 				
-				if (lastComponent == xComponent && xComponent == component)
+				if (twoLeftGem == leftGem && leftGem == gem)
 				{
 					gameData[j + i * mapSize] = Random.Range(1, 6);
 					check = true;
 				}
 				else
 				{
-					if (!(topButton < 0 || topButton > mapSize * mapSize))
+					if (!(aboveButton < 0 || aboveButton > mapSize * mapSize))
 					{
-						if (!(botButton < 0 || botButton > mapSize * mapSize))
+						if (!(twoAboveButton < 0 || twoAboveButton > mapSize * mapSize))
 						{
-							if (gameData[botButton] == gameData[topButton] && gameData[topButton] == component)
+							if (gameData[twoAboveButton] == gameData[aboveButton] && gameData[aboveButton] == gem)
 							{
 								gameData[j + i * mapSize] = Random.Range(1, 6);
 								check = true;	
@@ -625,8 +625,8 @@ public class Game2_Player : MonoBehaviour
 					}
 				}
 				
-				lastComponent = xComponent;
-				xComponent = component;
+				twoLeftGem = leftGem;
+				leftGem = gem;
 			}
 		}
 		
